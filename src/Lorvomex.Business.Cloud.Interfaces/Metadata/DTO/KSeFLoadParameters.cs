@@ -1,0 +1,22 @@
+using System;
+using Sage.PL.Common.Metadata.API;
+using Sage.PL.Common.Metadata.API.DTO;
+
+namespace Lorvomex.Business.Cloud.Interfaces.Metadata.DTO
+{
+    /// <summary>
+    /// Parametry wczytywania faktur KSeF.
+    /// </summary>
+    public class KSeFLoadParameters : MetadataDTO
+    {
+        public MetadataField<int?> PeriodType { get; } = new MetadataField<int?>();
+
+        public MetadataField<int?> LastDays { get; } = new MetadataField<int?>();
+
+        public MetadataField<int?> Period { get; } = new MetadataField<int?>();
+
+        public MetadataField<DateTime?> PeriodFrom { get; } = new MetadataField<DateTime?>();
+
+        public MetadataField<DateTime?> PeriodTo { get; } = new MetadataField<DateTime?>();
+    }
+}

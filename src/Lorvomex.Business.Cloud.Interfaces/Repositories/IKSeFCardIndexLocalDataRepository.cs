@@ -1,0 +1,9 @@
+namespace Lorvomex.Business.Cloud.Interfaces.Repositories
+{
+    /// <summary>
+    /// Repozytorium lokalnych danych kartoteki faktur KSeF.
+    /// </summary>
+    public interface IKSeFCardIndexLocalDataRepository
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Lorvomex.Business.Cloud.Interfaces.Repositories
+{
+    /// <summary>
+    /// Repozytorium dokumentów KSeF.
+    /// </summary>
+    public interface IKSeFDocumentRepository
+    {
+    }
+}

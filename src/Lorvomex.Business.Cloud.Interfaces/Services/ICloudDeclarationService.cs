@@ -1,0 +1,9 @@
+namespace Lorvomex.Business.Cloud.Interfaces.Services
+{
+    /// <summary>
+    /// Serwis deklaracji z Chmury.
+    /// </summary>
+    public interface ICloudDeclarationService
+    {
+    }
+}

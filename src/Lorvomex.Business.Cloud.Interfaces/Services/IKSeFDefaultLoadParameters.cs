@@ -1,0 +1,9 @@
+namespace Lorvomex.Business.Cloud.Interfaces.Services
+{
+    /// <summary>
+    /// Domyślne parametry wczytywania faktur KSeF.
+    /// </summary>
+    public interface IKSeFDefaultLoadParameters
+    {
+    }
+}

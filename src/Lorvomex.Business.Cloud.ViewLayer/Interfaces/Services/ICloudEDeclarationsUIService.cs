@@ -1,0 +1,9 @@
+namespace Lorvomex.Business.Cloud.ViewLayer.Interfaces.Services
+{
+    /// <summary>
+    /// Serwis UI e-deklaracji z Chmury.
+    /// </summary>
+    public interface ICloudEDeclarationsUIService
+    {
+    }
+}

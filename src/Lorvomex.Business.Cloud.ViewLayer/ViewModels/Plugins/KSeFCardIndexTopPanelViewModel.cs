@@ -1,0 +1,12 @@
+using Sage.PL.Common.Interfaces.CardIndex;
+using Lorvomex.Business.Cloud.Interfaces.DTO;
+
+namespace Lorvomex.Business.Cloud.ViewLayer.ViewModels.Plugins
+{
+    /// <summary>
+    /// Górny panel kartoteki faktur KSeF.
+    /// </summary>
+    public class KSeFCardIndexTopPanelViewModel : ICardIndexPlugin<KSeFCardIndexDTO>
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using Sage.PL.Common.Interfaces.CardIndex;
+using Lorvomex.Business.Cloud.Interfaces.DTO;
+
+namespace Lorvomex.Business.Cloud.ViewLayer.ViewModels.Plugins
+{
+    /// <summary>
+    /// Dolny panel kartoteki dokumentów chmurowych.
+    /// </summary>
+    public class SodCloudCardIndexBottomPanelViewModel : ICardIndexPlugin<SodCloudCardIndexDto>
+    {
+    }
+}
