@@ -133,6 +133,8 @@ namespace Lorvomex.Business.Cloud.Module
             _container.RegisterType<ICloudDeclarationService, CloudDeclarationService>(new ContainerControlledLifetimeManager());
             _container.RegisterType<ICloudEDeclarationsUIService, CloudEDeclarationsUIService>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IOperationPermissionCheckerService, OperationPermissionCheckerService>();
+            _container.RegisterType<ICloudDocumentRootNameProvider, CloudDocumentRootNameProvider>();
+            _container.RegisterType<IKSeFDefaultLoadParameters, KSeFDefaultLoadParameters>();
 
             #endregion CardIndexPlugins
         }

@@ -133,6 +133,7 @@ public class BusinessSodCloudModule : IModule, IPostInitializableModule
         _container.RegisterType<ISodCloudCardIndexViewUIService, SodCloudCardIndexViewUIService>();
         _container.RegisterType<ILorvomexCloudInvoicesDisplayUiService, LorvomexCloudInvoicesDisplayUiService>();
         _container.RegisterType<IOperationPermissionCheckerService, OperationPermissionCheckerService>();
+        _container.RegisterType<ICloudDocumentRootNameProvider, CloudDocumentRootNameProvider>();
         #endregion
     }
 
