@@ -66,11 +66,11 @@ namespace Lorvomex.Business.Cloud.Example
             for (var i = 1; i <= 3; i++)
             {
                 var invoice = new InvoiceToGet { Id = Guid.NewGuid(), KsefNumber = $"5260001246-20261201-00000{i}", KsefDate = DateTime.Today, DocumentNumber = $"FV/{i}/2026", SchemaVersion = "FA(3)" };
-                var document = new DocumentsListDtoV3 { DocumentId = Guid.NewGuid(), DocumentNumber = $"eDok/{i}/2026" };
+                var document = new DocumentsListDtoV3 { DocumentId = Guid.NewGuid() };
                 cloud.Invoices.Add(invoice);
                 cloud.Documents.Add(document);
                 cloud.Contents[invoice.Id] = $"<Faktura><Numer>{invoice.DocumentNumber}</Numer></Faktura>";
-                cloud.Contents[document.DocumentId] = $"<Dokument><Numer>{document.DocumentNumber}</Numer></Dokument>";
+                cloud.Contents[document.DocumentId] = $"<Dokument><Numer>eDok/{i}/2026</Numer></Dokument>";
             }
             return cloud;
         }

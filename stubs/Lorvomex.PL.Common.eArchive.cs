@@ -18,7 +18,7 @@ using Sage.PL.Company.Interfaces.Events;
 namespace Lorvomex.PL.Common.eArchive.DTO.FA3
 {
     /// <summary>Rola podmiotu trzeciego (schemat FA(3)).</summary>
-    public enum RolaPodmiotu3V3 { Faktor = 1, Odbiorca = 2, PodmiotPierwotny = 3 }
+    public enum RolaPodmiotu3V3 { Faktor = 1, Odbiorca = 2 }
 }
 
 namespace Lorvomex.PL.Common.eArchive.DTO
@@ -55,8 +55,6 @@ namespace Lorvomex.PL.Common.eArchive.DTO
     public class DocumentsListDtoV3
     {
         public Guid DocumentId { get; set; }
-
-        public string DocumentNumber { get; set; }
 
         public LorvomexEDokumentyDocumentStatus DocumentStatus { get; set; }
 

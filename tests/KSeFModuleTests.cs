@@ -133,6 +133,7 @@ namespace Lorvomex.Business.Cloud.Module.Tests
             var result = await service.SynchronizeKSeFCloudWithLocalDataAsync(new[] { new KSeFCardIndexDTO() });
             Assert.Equal(1, result.SynchronizedCount);
             Assert.Equal("Wykonano aktualizację dla 1 dokumentu.", _host.LastDialogMessage);
+            Assert.Equal("Aktualizacja powiązań z Chmurą", _host.Dialogs.Shown.Last().Title);
 
             await service.SynchronizeKSeFCloudWithLocalDataAsync(new[] { new KSeFCardIndexDTO(), new KSeFCardIndexDTO() });
             Assert.Equal("Wykonano aktualizację dla 2 dokumentów.", _host.LastDialogMessage);

@@ -83,7 +83,6 @@ namespace Lorvomex.Business.Cloud.Module.Tests
             var row = Assert.Single(_host.Get<ICardIndexQueryableSource<SodCloudCardIndexDto>>().GetQueryable());
 
             Assert.Equal(shown.DocumentId, row.IdDokumentu);
-            Assert.Equal("eDok/1", row.NumerDokumentu);
         }
 
         [Fact]
@@ -105,7 +104,7 @@ namespace Lorvomex.Business.Cloud.Module.Tests
 
         private DocumentsListDtoV3 AddDocument(string number, LorvomexEDokumentyDocumentStatus status)
         {
-            var document = new DocumentsListDtoV3 { DocumentId = Guid.NewGuid(), DocumentNumber = number, DocumentStatus = status };
+            var document = new DocumentsListDtoV3 { DocumentId = Guid.NewGuid(), DocumentStatus = status };
             _host.Cloud.Documents.Add(document);
             _host.Cloud.Contents[document.DocumentId] = $"<Dokument>{number}</Dokument>";
             return document;

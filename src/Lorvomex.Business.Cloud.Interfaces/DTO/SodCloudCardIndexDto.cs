@@ -8,7 +8,5 @@ namespace Lorvomex.Business.Cloud.Interfaces.DTO
     public class SodCloudCardIndexDto
     {
         public Guid IdDokumentu { get; set; }
-
-        public string NumerDokumentu { get; set; }
     }
 }

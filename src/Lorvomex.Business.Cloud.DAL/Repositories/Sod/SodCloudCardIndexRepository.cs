@@ -23,7 +23,7 @@ namespace Lorvomex.Business.Cloud.DAL.Repositories.Sod
         /// <inheritdoc />
         public List<SodCloudCardIndexDto> GetAll() => _sodCloudApiClient.GetDocuments()
             .Where(document => document.DocumentStatus != LorvomexEDokumentyDocumentStatus.Ukryty)
-            .Select(document => new SodCloudCardIndexDto { IdDokumentu = document.DocumentId, NumerDokumentu = document.DocumentNumber })
+            .Select(document => new SodCloudCardIndexDto { IdDokumentu = document.DocumentId })
             .ToList();
 
         /// <summary>
