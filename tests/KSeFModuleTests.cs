@@ -1,12 +1,10 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using Lorvomex.Business.Cloud.Interfaces.Consts;
 using Lorvomex.Business.Cloud.Interfaces.DTO;
 using Lorvomex.Business.Cloud.Interfaces.Enums;
-using Lorvomex.Business.Cloud.Interfaces.Helpers;
+using Lorvomex.Business.Cloud.Example;
 using Lorvomex.Business.Cloud.Interfaces.Providers;
 using Lorvomex.Business.Cloud.Interfaces.Repositories;
 using Lorvomex.Business.Cloud.Interfaces.Services;
@@ -127,7 +125,7 @@ namespace Lorvomex.Business.Cloud.Module.Tests
         public async Task CloudLinksUpdate_ShowsTheCountWithItsPolishSuffix()
         {
             _host.Start<BusinessCloudModule>();
-            _host.Container.RegisterInstance<IKSeFCardIndexCloudSynchronizationService>(new CountingSynchronization());
+            _host.Container.RegisterInstance<IKSeFCardIndexCloudSynchronizationService>(new AccountingCloudSynchronization());
             var service = _host.Get<IKSeFCardIndexViewUIService>();
 
             var result = await service.SynchronizeKSeFCloudWithLocalDataAsync(new[] { new KSeFCardIndexDTO() });
@@ -144,7 +142,7 @@ namespace Lorvomex.Business.Cloud.Module.Tests
         public async Task CloudLinksUpdate_BrokenOff_WarnsThatItWasCancelled()
         {
             _host.Start<BusinessCloudModule>();
-            _host.Container.RegisterInstance<IKSeFCardIndexCloudSynchronizationService>(new CountingSynchronization());
+            _host.Container.RegisterInstance<IKSeFCardIndexCloudSynchronizationService>(new AccountingCloudSynchronization());
             _host.Dialogs.Answer = DialogButton.Type.Cancel;
 
             await _host.Get<IKSeFCardIndexViewUIService>().SynchronizeKSeFCloudWithLocalDataAsync(new KSeFCardIndexDTO[0]);
@@ -188,16 +186,6 @@ namespace Lorvomex.Business.Cloud.Module.Tests
             _host.Cloud.Invoices.Add(invoice);
             _host.Cloud.Contents[invoice.Id] = $"<Faktura>{number}</Faktura>";
             return invoice;
-        }
-
-        /// <summary>The accounting host's update: every row is updated, the progress reaches its end.</summary>
-        private sealed class CountingSynchronization : IKSeFCardIndexCloudSynchronizationService
-        {
-            public Task<KSeFSynchronizationResult> SynchronizeCloudWithLocalDataAsync(IEnumerable<KSeFCardIndexDTO> dtos, OperationProgress progress, CancellationToken cancellationToken)
-            {
-                progress.Report(100);
-                return Task.FromResult(new KSeFSynchronizationResult { SynchronizedCount = dtos.Count() });
-            }
         }
     }
 }
