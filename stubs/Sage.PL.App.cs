@@ -137,7 +137,6 @@ namespace Sage.PL.App
     {
         public static void Register(IUnityContainer container, string moduleCode, InMemoryCloud cloud)
         {
-            container.RegisterInstance<IUnityContainer>(container);
             var appInfo = new ApplicationInfo { ModuleCode = moduleCode, ProductNameWithLine = "Pridavan ERP " + moduleCode };
             container.RegisterInstance<IApplicationInfo>(appInfo).RegisterInstance<IProductLineInfo>(appInfo);
             container.RegisterInstance<IModulesContainer>(new ModulesContainer());
