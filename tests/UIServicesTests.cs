@@ -59,6 +59,7 @@ namespace Lorvomex.Business.Cloud.Module.Tests
         public void BufferProcessing_ActsOnTheCloud_AndShowsFailuresOnTheCallersContextWithoutCloudInformation()
         {
             var context = new RecordingContext();
+            var previous = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(context);
             var invoice = new InvoiceToGet { Id = Guid.NewGuid() };
             _host.Cloud.Buffer.Add(invoice);
@@ -74,6 +75,7 @@ namespace Lorvomex.Business.Cloud.Module.Tests
             Assert.Equal("Usuwanie z bufora", dialog.Title);
             Assert.Null(dialog.Details);
             Assert.Equal(2, context.Posts);
+            SynchronizationContext.SetSynchronizationContext(previous);
         }
 
         [Fact]
