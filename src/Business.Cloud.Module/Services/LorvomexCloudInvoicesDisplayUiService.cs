@@ -99,7 +99,7 @@ namespace Lorvomex.Business.Cloud.Module.Services
         /// <param name="declarationProgress">Download progress</param>
         private void ShowProgressDialog(LorvomexCloudPdfDownloadProgress declarationProgress)
         {
-            Application.Current.Dispatcher.InvokeAsync(() => _dynamicDialogProvider.ShowProgressDialog(
+            Application.Current.Dispatcher.InvokeAsync(() => declarationProgress.IsClosed ? null : _dynamicDialogProvider.ShowProgressDialog(
                 declarationProgress,
                 _applicationInfo.ProductNameWithLine,
                 "Pobieranie z Chmury Symfonii w toku." + Environment.NewLine + "Proszę czekać...",
@@ -125,10 +125,16 @@ namespace Lorvomex.Business.Cloud.Module.Services
             public event ProgressChangeRequestedEventHandler ProgressChangeRequested;
 
             /// <summary>
+            /// Whether the download has ended: a dialog not shown by then is not shown at all.
+            /// </summary>
+            public bool IsClosed { get; private set; }
+
+            /// <summary>
             /// Closes dialog.
             /// </summary>
             public void CloseDialog()
             {
+                IsClosed = true;
                 if (ProgressChangeRequested != null)
                 {
                     ProgressChangeRequested(this, new ProgressChangeRequestedEventArgs(100));
