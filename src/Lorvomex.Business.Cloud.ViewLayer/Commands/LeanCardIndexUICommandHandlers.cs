@@ -17,7 +17,7 @@ namespace Lorvomex.Business.Cloud.ViewLayer.Commands
 
         public static void ReverseSelectionExecuted(object sender, ExecutedRoutedEventArgs e) => UseGrid(e, grid => grid.ReverseSelection());
 
-        public static void CanExecuteRefresh(object sender, CanExecuteRoutedEventArgs e) => e.CanExecute = HasRows(e.Parameter);
+        public static void CanExecuteRefresh(object sender, CanExecuteRoutedEventArgs e) => e.CanExecute = GetGrid(e.Parameter) != null;
 
         public static void RefreshExecuted(object sender, ExecutedRoutedEventArgs e) => UseGrid(e, grid => grid.Refresh());
 
