@@ -46,8 +46,8 @@ namespace Lorvomex.Business.Cloud.Module.Services
         /// <summary>
         /// Retrieves and displays an invoice PDF document from Lorvomex Cloud.
         /// </summary>
-        /// <param name="eErchiveGuid">Unique eArchive document identifier.</param>
-        public async Task ShowInvoicePdfAsync(Guid eErchiveGuid)
+        /// <param name="eArchiveGuid">Unique eArchive document identifier.</param>
+        public async Task ShowInvoicePdfAsync(Guid eArchiveGuid)
         {
             LorvomexCloudPdfDownloadProgress progress = new LorvomexCloudPdfDownloadProgress();
             try
@@ -65,11 +65,11 @@ namespace Lorvomex.Business.Cloud.Module.Services
 
                 ShowProgressDialog(progress);
 
-                byte[] pdfContentStream = await _lorvomexCloudInvoiceFileImportService.GetInvoicePdfFromLorvomexCloudAsync(eErchiveGuid);
+                byte[] pdfContentStream = await _lorvomexCloudInvoiceFileImportService.GetInvoicePdfFromLorvomexCloudAsync(eArchiveGuid);
 
                 if (pdfContentStream != null)
                 {
-                    _fileName = Path.Combine(Path.GetTempPath(), $"{eErchiveGuid}.pdf");
+                    _fileName = Path.Combine(Path.GetTempPath(), $"{eArchiveGuid}.pdf");
 
                     SavePdfFile(pdfContentStream);
 
@@ -96,11 +96,11 @@ namespace Lorvomex.Business.Cloud.Module.Services
         /// <summary>
         /// Shows a progress dialog while downloading file from Lorvomex Cloud.
         /// </summary>
-        /// <param name="declarationProgress">Download progress</param>
-        private void ShowProgressDialog(LorvomexCloudPdfDownloadProgress declarationProgress)
+        /// <param name="downloadProgress">Download progress</param>
+        private void ShowProgressDialog(LorvomexCloudPdfDownloadProgress downloadProgress)
         {
-            Application.Current.Dispatcher.InvokeAsync(() => declarationProgress.IsClosed ? null : _dynamicDialogProvider.ShowProgressDialog(
-                declarationProgress,
+            Application.Current.Dispatcher.InvokeAsync(() => downloadProgress.IsClosed ? null : _dynamicDialogProvider.ShowProgressDialog(
+                downloadProgress,
                 _applicationInfo.ProductNameWithLine,
                 "Pobieranie z Chmury Symfonii w toku." + Environment.NewLine + "Proszę czekać...",
                 (cfg) => cfg.SetProgressBarMode(ProgressBarMode.Indeterminate)));

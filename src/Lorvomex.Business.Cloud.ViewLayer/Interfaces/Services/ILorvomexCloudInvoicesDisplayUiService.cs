@@ -9,6 +9,6 @@ namespace Lorvomex.Business.Cloud.ViewLayer.Interfaces.Services
     public interface ILorvomexCloudInvoicesDisplayUiService
     {
         /// <summary>Pobiera i otwiera PDF faktury.</summary>
-        Task ShowInvoicePdfAsync(Guid eErchiveGuid);
+        Task ShowInvoicePdfAsync(Guid eArchiveGuid);
     }
 }
