@@ -49,7 +49,7 @@ namespace Lorvomex.Business.Cloud.Module.Services
         {
             try
             {
-                await Task.Run(Function);
+                await Task.Run(ImportInvoicesAsync);
             }
 
             catch (Exception e)
@@ -58,7 +58,7 @@ namespace Lorvomex.Business.Cloud.Module.Services
             }
 
 
-            Task<KSeFInvoicesImportResult> Function() => _ksefInvoicesImportService.Value.ImportInvoicesAsync(invoices, args, CancellationToken.None, null);
+            Task<KSeFInvoicesImportResult> ImportInvoicesAsync() => _ksefInvoicesImportService.Value.ImportInvoicesAsync(invoices, args, CancellationToken.None, null);
         }
 
         /// <inheritdoc />
@@ -101,7 +101,7 @@ namespace Lorvomex.Business.Cloud.Module.Services
                 return;
             }
 
-            EArchiveExceptionInfo exceptionInfo = TryGetAdditionExceptionInfo();
+            EArchiveExceptionInfo exceptionInfo = GetAdditionalExceptionInfo();
 
             var exceptionInfoRaw = new SummaryInformation(
                 MessageType.Information,
@@ -115,9 +115,7 @@ namespace Lorvomex.Business.Cloud.Module.Services
                 switch (e)
                 {
                     case AggregateException aggregateException:
-                        bool result = aggregateException.InnerExceptions.Any(ShouldShowAdditionalInformation);
-
-                        return result;
+                        return aggregateException.InnerExceptions.Any(ShouldShowAdditionalInformation);
 
                     case EArchiveException eArchiveException:
 
@@ -129,7 +127,7 @@ namespace Lorvomex.Business.Cloud.Module.Services
                 }
             }
 
-            EArchiveExceptionInfo TryGetAdditionExceptionInfo() => new EArchiveExceptionInfo(
+            EArchiveExceptionInfo GetAdditionalExceptionInfo() => new EArchiveExceptionInfo(
                 _clientConfig.CompanyNip,
                 _clientConfig.CompanyEnvironmentId,
                 _clientConfig.OrganizationEnvironmentId,
