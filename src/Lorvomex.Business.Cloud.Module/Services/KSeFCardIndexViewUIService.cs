@@ -144,13 +144,7 @@ namespace Lorvomex.Business.Cloud.Module.Services
 
             _synchronizationContextHelper.EnsureUISynchronizationContext();
 
-            _shellNavigator.ShowViewAsync(() =>
-            {
-                var view = serviceFactory.Resolve<KSeFCardIndexView>();
-
-                return view;
-
-            }, new OpenViewParams
+            _shellNavigator.ShowViewAsync(() => serviceFactory.Resolve<KSeFCardIndexView>(), new OpenViewParams
             {
                 Title = "Faktury KSeF",
                 ShowProgressControl = true,
