@@ -13,11 +13,6 @@ namespace Sage.PL.Common.Metadata.API
     {
         public T Value { get; set; }
     }
-
-    public class MetadataEnumField : MetadataField<int?>
-    {
-        public int GetValue() => Value ?? 0;
-    }
 }
 
 namespace Sage.PL.Common.Metadata.API.DTO

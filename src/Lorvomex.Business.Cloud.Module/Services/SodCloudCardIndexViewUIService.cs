@@ -4,6 +4,8 @@ namespace Lorvomex.Business.Cloud.Module.Services
     using Sage.PL.Common.Metadata.ApplicationLayer.Server.Repositories;
     using Sage.PL.Common.Metadata.ApplicationLayer.Server.Tools;
     using Sage.PL.Common.Interfaces;
+    using Lorvomex.Business.Cloud.DAL.Extensions;
+    using Lorvomex.Business.Cloud.DAL.Identifiers.MD.ENMD;
     using Lorvomex.Business.Cloud.Interfaces.Metadata.DTO;
     using Lorvomex.Business.Cloud.ViewLayer.Interfaces.Services;
 
@@ -48,16 +50,16 @@ namespace Lorvomex.Business.Cloud.Module.Services
         {
             switch (sodCloudLoadParameters.PeriodType.GetValue())
             {
-                case 1:
+                case KSeFLoadPeriodType.Days:
                     sodCloudLoadParameters.LastDays.Value = null;
                     sodCloudLoadParameters.PeriodFrom.Value = null;
                     sodCloudLoadParameters.PeriodTo.Value = null;
                     break;
-                case 2:
+                case KSeFLoadPeriodType.Period:
                     sodCloudLoadParameters.PeriodFrom.Value = null;
                     sodCloudLoadParameters.PeriodTo.Value = null;
                     break;
-                case 3:
+                case KSeFLoadPeriodType.SpecifiedPeriod:
                     sodCloudLoadParameters.Period.Value = null;
                     sodCloudLoadParameters.LastDays.Value = null;
                     break;

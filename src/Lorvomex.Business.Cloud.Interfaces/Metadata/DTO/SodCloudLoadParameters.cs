@@ -9,7 +9,7 @@ namespace Lorvomex.Business.Cloud.Interfaces.Metadata.DTO
     /// </summary>
     public class SodCloudLoadParameters : MetadataDTO
     {
-        public MetadataEnumField PeriodType { get; } = new MetadataEnumField();
+        public MetadataField<int?> PeriodType { get; } = new MetadataField<int?>();
 
         public MetadataField<int?> LastDays { get; } = new MetadataField<int?>();
 
